@@ -134,6 +134,7 @@ public class TorritiaNativeAndroidPlugin : MonoBehaviour {
             DontDestroyOnLoad(gameObject);
 			instance = this;
 			AndroidAdMobController.instance.Init(adUnitId);
+			GooglePlayConnection.OnPlayerConnected += player => connectedGooglePlay = true;
         } else if(instance != this)
 		{
 			Destroy(gameObject);
