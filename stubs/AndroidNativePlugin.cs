@@ -116,11 +116,9 @@ public static class AndroidSocialGate
 public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 {
 	public static event Action<string> OnPlayerConnected;
-	public bool IsConnected;
 
 	public void connect()
 	{
-		IsConnected = true;
 		Debug.Log("Play Games: connected");
 		OnPlayerConnected?.Invoke("player");
 	}
@@ -162,15 +160,12 @@ public class AndroidGoogleAnalytics : SA_Singleton<AndroidGoogleAnalytics>
 		Debug.Log("Analytics: tracker " + id);
 	}
 
-	public void SendView(string screen)
+	void Record(string sent)
 	{
-		Sent.Add("view " + screen);
-		Debug.Log("Analytics: view " + screen);
+		Sent.Add(sent);
+		Debug.Log("Analytics: " + sent);
 	}
 
-	public void SendEvent(string category, string action, string label)
-	{
-		Sent.Add("event " + category + "/" + action + "/" + label);
-		Debug.Log("Analytics: event " + category + "/" + action + "/" + label);
-	}
+	public void SendView(string screen) => Record("view " + screen);
+	public void SendEvent(string category, string action, string label) => Record("event " + category + "/" + action + "/" + label);
 }

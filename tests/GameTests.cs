@@ -45,7 +45,6 @@ public class GameTests
 	[Fact]
 	public void SavedRubiesClampAtZeroAndFlagsKeepTheirDefaults()
 	{
-		Scenes.Load("GetRubies");
 		Run("call GAME_DATA.AddRubiesNumber 30", "call GAME_DATA.SubtractRubiesNumber 50", "call GAME_DATA.GetRubiesNumber");
 		Assert.Contains("GAME_DATA.GetRubiesNumber = 0", log.ToString());
 		GAME_DATA.AddRubiesNumber(30);
