@@ -114,5 +114,10 @@ public class GameItemsApps : MonoBehaviour {
 	{
 	}
 
+	void OnDestroy()
+	{
+		AndroidNativeUtility.OnPackageCheckResult -= OnPackageCheckResult;
+	}
+
 
 }

@@ -221,6 +221,8 @@ namespace UnityEngine
 
 		internal override void Kill()
 		{
+			if (!destroyed)
+				Call("OnDestroy");
 			base.Kill();
 			Engine.behaviours.Remove(this);
 		}
