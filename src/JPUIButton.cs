@@ -66,12 +66,12 @@ public class JPUIButton : MonoBehaviour
 			SoundsController.instance.click_Sound.Play ();
 
 		if(changeScaleWhenClick)
-			StartCoroutine(WhiteClick());
+			StartCoroutine(ShrinkOnClick());
 		else
 			clicked = false;
 	}
 
-	IEnumerator WhiteClick() {
+	IEnumerator ShrinkOnClick() {
 		transform.localScale = scale/1.25f;
 		yield return new WaitForSeconds (0.2f);
 		// This restores the base scale rather than the pulsed one; pulsing resumes from the
