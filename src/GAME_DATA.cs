@@ -27,8 +27,7 @@ public class GAME_DATA : MonoBehaviour {
     public static void increateCurrentLevel(int current)
     {
         // Writes current + 1 whatever is saved. For example, 4 stores 5.
-        int level = 1 + current;
-        PlayerPrefs.SetInt("CurrentLevel", level);
+        PlayerPrefs.SetInt("CurrentLevel", 1 + current);
     }
     public static void SetCurrentLevel(int level)
 	{
@@ -86,16 +85,14 @@ public class GAME_DATA : MonoBehaviour {
 
     public static void AddRubiesNumber(int add)
     {
-        int num = GetRubiesNumber();
-        SetRubiesNumber(num + add);
+        SetRubiesNumber(GetRubiesNumber() + add);
     }
 
 
     public static void SubtractRubiesNumber(int subtract)
     {
-        int num = GetRubiesNumber();
         // Clamped at 0. For example, 30 minus 50 stores 0.
-        int re = num - subtract;
+        int re = GetRubiesNumber() - subtract;
         if (re < 0)
             re = 0;
         SetRubiesNumber(re);
